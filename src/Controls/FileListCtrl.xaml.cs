@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using SymeTra.Data;
-using SymeTra.Pages;
 using SymeTra.Classes;
 
 namespace SymeTra.Controls

@@ -53,5 +53,23 @@ namespace SymeTra.Properties
             get { return ((string)(this["FilePath"])); }
             set { this["FilePath"] = value; }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("192.168.3.108")]
+        public string HubAddress
+        {
+            get { return ((string)(this["HubAddress"])); }
+            set { this["HubAddress"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.vendor.example/firmware/")]
+        public string FirmwareUrl
+        {
+            get { return ((string)(this["FirmwareUrl"])); }
+            set { this["FirmwareUrl"] = value; }
+        }
     }
 }
