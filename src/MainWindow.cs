@@ -351,10 +351,10 @@ namespace SymeTra
                             txtAction.Text = jobsTab.selectedJob.titleName;
                             break;
                         case 2:
-                            txtAction.Text = stringToUpper(Application.Current.FindResource("txtMemo") as string);
+                            txtAction.Text = Application.Current.FindResource("txtYoutubeUpload") as string;
                             break;
                         case 3:
-                            txtAction.Text = Application.Current.FindResource("txtYoutubeUpload") as string;
+                            txtAction.Text = stringToUpper(Application.Current.FindResource("txtMemo") as string);
                             break;
                     }
                     break;

@@ -341,9 +341,9 @@ namespace SymeTra.Controls
         }
 
         /// <summary>
-        /// gotoHistoryLink follows only text starting with "job: " or "file: ", so these prefixes
-        /// must produce exactly that. A "Job" resource gives "job: ". An empty one falls back to
-        /// the key and gives "jobs: ". Unknown kinds are returned as they are, with no separator.
+        /// gotoHistoryLink strips this prefix again to find the name. A "Job" resource gives
+        /// "job: ". An empty one falls back to the key and gives "jobs: ". Unknown kinds are
+        /// returned as they are, with no separator.
         /// </summary>
         public string getPrefix(string str)
         {
@@ -362,9 +362,8 @@ namespace SymeTra.Controls
         }
 
         /// <summary>
-        /// Builds the button title. gotoHistoryLink compares this displayed title with the raw keys
-        /// "Jobs" and "Report", so a link is followed only when the text returned here equals the
-        /// key.
+        /// Builds the button title in the current language. gotoHistoryLink compares the displayed
+        /// title with this text to tell the kind of link.
         /// </summary>
         public string getLocalString(String str)
         {
@@ -990,16 +989,18 @@ namespace SymeTra.Controls
         }
 
         /// <summary>
-        /// job is the button's Tag: the job folder. The "job: " and "file: " prefixes are 5 and 6
-        /// characters long, and the rest of the text is the name.
+        /// job is the button's Tag: the job folder. The text after the getPrefix prefix is the
+        /// name.
         /// </summary>
         private void gotoHistoryLink(string title, string content, string job)
         {
             if (!string.IsNullOrEmpty(content) && !string.IsNullOrEmpty(title))
             {
-                if (title == "Jobs" && content.StartsWith("job: ") && content.Length > 5)
+                string jobPrefix = getPrefix("Jobs");
+                string reportPrefix = getPrefix("Report");
+                if (title == getLocalString("Jobs") && content.StartsWith(jobPrefix) && content.Length > jobPrefix.Length)
                 {
-                    var jobname = content.Substring(5);
+                    var jobname = content.Substring(jobPrefix.Length);
                     _main.tabContrl.SelectedIndex = 2;
                     bool exist = false;
                     // The job page opens only for a job in _main.jobLstOnLocal. Otherwise the jobs
@@ -1035,9 +1036,9 @@ namespace SymeTra.Controls
                         _main.jobsTab.navigate.PageIndex = 0;
                     }
                 }
-                if (title == "Report" && content.StartsWith("file: ") && content.Length > 6)
+                if (title == getLocalString("Report") && content.StartsWith(reportPrefix) && content.Length > reportPrefix.Length)
                 {
-                    var filename = content.Substring(6);
+                    var filename = content.Substring(reportPrefix.Length);
                     _main.tabContrl.SelectedIndex = 3;
                     var lrd = _main.reportsTab.getLocalReportData(job);
 

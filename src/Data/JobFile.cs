@@ -232,7 +232,7 @@ namespace SymeTra.Data
             long nLongTime, nEndTime;
             // A start time that fails to parse counts as 0 seconds after the 1970 base.
             Int64.TryParse(this.startTime, out nLongTime);
-            DateTime baseDate = TimeZone.CurrentTimeZone.ToUniversalTime(new DateTime(1970, 1, 1));
+            DateTime baseDate = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             DateTime new_time = baseDate.AddSeconds(nLongTime);
 
             Int64.TryParse(this.endTime, out nEndTime);
