@@ -479,7 +479,7 @@ namespace SymeTra.Controls
                     if (wifiName == connNotifyData.profileName && wifiName.ToLower().StartsWith("caltavan"))
                     {
                         Thread.Sleep(3000);
-                        ConnectHub("192.168.3.108", 7000);
+                        ConnectHub(Properties.Settings.Default.HubAddress, 7000);
                     }
                 }
             }
@@ -950,7 +950,7 @@ namespace SymeTra.Controls
                         if (!IsConnected && !_client.Connected)
                         {
                             setSpinningPanel(true);
-                             ConnectHub("192.168.3.108", 7000); // the wifi already connected
+                             ConnectHub(Properties.Settings.Default.HubAddress, 7000); // the wifi already connected
                         }
                     }
                     else

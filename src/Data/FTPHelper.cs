@@ -5,7 +5,7 @@ namespace SymeTra.Data
 {
     public class FTPHelper
     {
-        internal string FTPAddress = "ftp://192.168.3.108";
+        internal string FTPAddress = "ftp://" + Properties.Settings.Default.HubAddress;
         internal string FTPUsername = "anonymous";
         internal string FTPPwd = "password";
 
