@@ -1,4 +1,6 @@
+using SymeTra.Common;
 using SymeTra.Controls.Data;
+using System;
 
 namespace SymeTra
 {
@@ -11,6 +13,42 @@ namespace SymeTra
     {
         Unknown = 0,       
         mtsl = 1
+    }
+
+    /// <summary>
+    /// The locator seen through the USB device: its mode from the product id, and the writing
+    /// of an image to it.
+    /// </summary>
+    public class MTLUploader
+    {
+        public LocatorType Value { get; private set; }
+        public LocatorVariant Variant { get; set; }
+
+        public void Connect(ProductID pid)
+        {
+            Value = pid == ProductID.MTL_BOOT_PID ? LocatorType.MTLBoot : pid == ProductID.MTL_MAIN_PID ? LocatorType.MTLMain : LocatorType.None;
+        }
+
+        public void Disconnect()
+        {
+            Value = LocatorType.None;
+        }
+
+        /// <summary>
+        /// Writes the image's blocks in order to the target, reporting percent done. The device
+        /// throws IOException when it is gone.
+        /// </summary>
+        public void Download(LdrImage image, DOWNLOAD_TARGET target, Action<int> progress)
+        {
+            long total = 0, sent = 0;
+            foreach (byte[] block in image.Blocks) total += block.Length;
+            foreach (byte[] block in image.Blocks)
+            {
+                AppManager.CallatoDeviceInstance.writeData((int)target, sent, block);
+                sent += block.Length;
+                progress((int)(sent * 100 / total));
+            }
+        }
     }
 
     public enum ProductID
