@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using SymeTra.Controls.Data;
-using SymeTra.Controls.Report;
 
 
 namespace SymeTra.Controls

@@ -76,8 +76,8 @@ namespace SymeTra.Controls
                         // stored with forward slashes and a trailing slash, e.g. C:\Jobs becomes
                         // C:/Jobs/.
                         _main.defaultPath = dialog.SelectedPath.Replace("\\", "/") + "/";
-                        Settings.Default.FilePath = _main.defaultPath;
-                        Settings.Default.Save();
+                        Properties.Settings.Default.FilePath = _main.defaultPath;
+                        Properties.Settings.Default.Save();
                     }
                 }
 

@@ -262,7 +262,7 @@ namespace SymeTra.Controls
                             // A missing or deleted logo file falls back to the configured logo.
                             if(string.IsNullOrEmpty(logoPath) || !File.Exists(logoPath))
                             {
-                                logoPath = Settings.Default.LogoImagePath;
+                                logoPath = Properties.Settings.Default.LogoImagePath;
                             }
                             this.reportInfo.LogoPath = logoPath;
                         }
@@ -328,9 +328,9 @@ namespace SymeTra.Controls
             else
             {
                 setLogo();
-                if (!string.IsNullOrEmpty(Settings.Default.Address))
+                if (!string.IsNullOrEmpty(Properties.Settings.Default.Address))
                 {
-                    this.txtAddress.Text = Settings.Default.Address;
+                    this.txtAddress.Text = Properties.Settings.Default.Address;
                 }
                 else
                 {
@@ -406,7 +406,7 @@ namespace SymeTra.Controls
 
         private void setLogo()
         {
-            string logoPath = Settings.Default.LogoImagePath;
+            string logoPath = Properties.Settings.Default.LogoImagePath;
             if (string.IsNullOrEmpty(logoPath))
             {
                 logoPath = "pack://application:,,,/Fenrivio Pipeline Reporting Inspection Software;component/Image/logo.png";
@@ -424,19 +424,19 @@ namespace SymeTra.Controls
             bitmap.EndInit();
             this.mtLogo.Source = bitmap;
             // The fallback is persisted, so later reports and SaveXMLReport see the same path.
-            Settings.Default.LogoImagePath = logoPath;
-            Settings.Default.Save();
+            Properties.Settings.Default.LogoImagePath = logoPath;
+            Properties.Settings.Default.Save();
             this.reportInfo.LogoPath = logoPath;
         }
 
         public void SaveReportToHistory()
         {
             //save the report into history
-            object obj = Settings.Default["HistoryList"];
+            object obj = Properties.Settings.Default["HistoryList"];
             List<string> hisList = new List<string>();
             if (obj != null)
             {
-                hisList = Settings.Default["HistoryList"] as List<string>;
+                hisList = Properties.Settings.Default["HistoryList"] as List<string>;
             }
             // The history list is most-recent-first and holds at most 6 entries. A report already
             // in it moves to the front. Otherwise, when the list is full, index 5 is dropped
@@ -454,8 +454,8 @@ namespace SymeTra.Controls
             }
             // Entries look like "Report:R1:J7" for reportName "R1" and job "J7".
             hisList.Insert(0, "Report:" + reportName + ":" + reportJob);
-            Settings.Default["HistoryList"] = hisList;
-            Settings.Default.Save();
+            Properties.Settings.Default["HistoryList"] = hisList;
+            Properties.Settings.Default.Save();
         }
 
         public void SavePdfReport()
@@ -479,7 +479,7 @@ namespace SymeTra.Controls
                 // For these display languages, text is drawn with an embedded Arial in Identity-H
                 // encoding, so glyphs outside the standard PDF fonts render. Every other language
                 // uses "SF Pro" from FontFactory.
-                string lan = Settings.Default.DisplayLanguage;
+                string lan = Properties.Settings.Default.DisplayLanguage;
                 bool isEastAsia = false;
                 if (lan == "ar" || lan == "bg-bg" || lan == "el-gr" || lan == "mk-mk" || lan == "ru-ru" || lan == "uk-ua")
                 {
@@ -500,7 +500,7 @@ namespace SymeTra.Controls
                 try
                 {
                     // The logo is first decoded by WPF so that both file paths and pack URIs load.
-                    // It is then re-encoded as BMP for System.Drawing, and transparent pixels are
+                    // It is then re-encoded as BMP for SkiaSharp, and transparent pixels are
                     // filled with white.
                     using (var stream = new MemoryStream())
                     {
@@ -508,7 +508,7 @@ namespace SymeTra.Controls
                         encoder.Frames.Add(BitmapFrame.Create(new Uri(this.reportInfo.LogoPath, UriKind.RelativeOrAbsolute), BitmapCreateOptions.None, BitmapCacheOption.Default));
                         encoder.Save(stream);
                         stream.Flush();
-                        var logoimg = iTextSharp.text.Image.GetInstance(System.Drawing.Image.FromStream(stream), iTextSharp.text.BaseColor.WHITE);
+                        var logoimg = iTextSharp.text.Image.GetInstance(SkiaSharp.SKBitmap.Decode(stream.ToArray()), iTextSharp.text.BaseColor.White);
                         // 20 percent of native size, so a 500 px wide logo becomes 100 pt.
                         logoimg.ScalePercent(20);
                         logoimg.Alignment = Element.ALIGN_MIDDLE;
@@ -540,7 +540,7 @@ namespace SymeTra.Controls
                 table2.WidthPercentage = 100;
                 table2.DefaultCell.Padding = 5;
                 table2.DefaultCell.BorderWidth = 2;
-                table2.DefaultCell.BorderColor = iTextSharp.text.BaseColor.GRAY;
+                table2.DefaultCell.BorderColor = iTextSharp.text.BaseColor.Gray;
                 table2.DefaultCell.BackgroundColor = new iTextSharp.text.BaseColor(216, 216, 216);
                 table2.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
 
@@ -573,7 +573,7 @@ namespace SymeTra.Controls
                                 encoder.Frames.Add(BitmapFrame.Create(new Uri(filePath, UriKind.RelativeOrAbsolute), BitmapCreateOptions.None, BitmapCacheOption.Default));
                                 encoder.Save(stream);
                                 stream.Flush();
-                                var img = iTextSharp.text.Image.GetInstance(System.Drawing.Image.FromStream(stream), iTextSharp.text.BaseColor.WHITE);
+                                var img = iTextSharp.text.Image.GetInstance(SkiaSharp.SKBitmap.Decode(stream.ToArray()), iTextSharp.text.BaseColor.White);
                                 img.SetAbsolutePosition(100, 600);
                                 logoImageCell.AddElement(img);
                             }
@@ -627,7 +627,7 @@ namespace SymeTra.Controls
             {
                 if (doc != null)
                 {
-                    doc.CloseDocument();
+                    doc.Close();
                 }
             }
         }
@@ -665,7 +665,7 @@ namespace SymeTra.Controls
                 XmlElement logoPath = doc.CreateElement("LogoPath");
                 // This writes the current setting rather than reportInfo.LogoPath, so a reloaded
                 // report shows whatever logo was configured when it was last saved.
-                logoPath.InnerText = Settings.Default.LogoImagePath;
+                logoPath.InnerText = Properties.Settings.Default.LogoImagePath;
                 root.AppendChild(logoPath);
 
                 XmlElement date = doc.CreateElement("Date");
