@@ -20,6 +20,7 @@ namespace SymeTra.Controls
                 WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
             SizeToContent = SizeToContent.WidthAndHeight;
+            MinWidth = 360;
             ResizeMode = ResizeMode.NoResize;
             ShowInTaskbar = false;
         }

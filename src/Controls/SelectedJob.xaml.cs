@@ -39,6 +39,8 @@ namespace SymeTra.Controls
         /// </summary>
         private void FileList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Marked handled so that the tab control above does not take it for a tab change.
+            e.Handled = true;
             // Replacing ItemsSource clears the selection first, which raises this with no item.
             JobFile file = fileList.SelectedItem as JobFile;
             if (file == null)
