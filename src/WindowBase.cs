@@ -12,6 +12,7 @@ namespace SymeTra
     {
         public WindowBase()
         {
+            WindowStartupLocation = WindowStartupLocation.CenterScreen;
             SourceInitialized += WindowBase_SourceInitialized;
         }
 
