@@ -461,10 +461,11 @@ namespace SymeTra.Controls
         public void SavePdfReport()
         {
             Document doc = new Document(iTextSharp.text.PageSize.A4, 50, 50, 50, 50);
+            FileStream fs = null;
             try
             {
                 // FileMode.Create overwrites any existing PDF at reportPdfPath.
-                FileStream fs = new FileStream(this.reportPdfPath, FileMode.Create);
+                fs = new FileStream(this.reportPdfPath, FileMode.Create);
                 PdfWriter.GetInstance(doc, fs);
                 doc.Open();
                 PdfPTable table = new PdfPTable(3);
@@ -625,9 +626,14 @@ namespace SymeTra.Controls
             }
             finally
             {
-                if (doc != null)
+                // Closing the document leaves its stream open (and throws for a document with no
+                // pages), so the stream is disposed whatever Close does.
+                using (fs)
                 {
-                    doc.Close();
+                    if (doc != null)
+                    {
+                        doc.Close();
+                    }
                 }
             }
         }
