@@ -241,8 +241,8 @@ namespace SymeTra
         /// <param name="e"></param>
         private void BtnBack_Click(object sender, RoutedEventArgs e)
         {
-            // isBack tells TabContrl_SelectionChanged not to push the page being left. Back
-            // navigation pops the history instead of growing it.
+            // isBack tells TabContrl_SelectionChanged and Navigate not to push the page being left.
+            // Back navigation pops the history instead of growing it.
             isBack = true;
             int size = lstLastIndex.Count;
 
@@ -285,14 +285,6 @@ namespace SymeTra
                     back = lstLastIndex.ElementAt(size - 1);
                 }
 
-                // Selecting the tab that is already selected raises no SelectionChanged, so
-                // nothing else would clear isBack. Left set, it would stop the next ordinary tab
-                // change from being recorded.
-                if (tabContrl.SelectedIndex == back.Key)
-                {
-                    isBack = false;
-                }
-
                 tabContrl.SelectedIndex = back.Key;
                 //Here you don't have to go to the tab event, so develop the rules for each case
 
@@ -320,12 +312,16 @@ namespace SymeTra
                     reportsTab.navigate.PageIndex = back.Value;
                 }
 
-                lstLastIndex.RemoveAt(size - 1);
+                // A tab change resets the page it enters, which can push again: the entry returned
+                // to goes with everything pushed after it.
+                lstLastIndex.RemoveRange(size - 1, lstLastIndex.Count - size + 1);
+                currentIndex = back;
                 if (lstLastIndex.Count == 0)
                 {
                     btnBack.Visibility = Visibility.Hidden;
                 }
             }
+            isBack = false;
 
             SetTabTitle();
         }
