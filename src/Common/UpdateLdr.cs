@@ -29,12 +29,14 @@ namespace SymeTra.Common
         }
 
         /// <summary>
-        /// Reads the feed's version off the UI thread. A locator without a known firmware version
-        /// is offered the update; a feed that cannot be read offers none.
+        /// Reads the feed's version off the UI thread; until it answers, no update is offered. A
+        /// locator without a known firmware version is offered the update; a feed that cannot be
+        /// read offers none.
         /// </summary>
         public void WebLdrUpdateStart()
         {
             inProgress = true;
+            updateAvailable = false;
             parent.setSpinningPanel(true);
             Task.Run(() =>
             {
