@@ -25,6 +25,7 @@ namespace SymeTra.Controls
         public bool isFinished;
         bool first = false;
         bool cancel = false;
+        bool failed = false;
 
         public DownloadProgress()
         {
@@ -148,7 +149,8 @@ namespace SymeTra.Controls
 
         /// <summary>
         /// Streams one FTP file to saveFile. The size is fetched by a separate request to turn
-        /// bytes into a percentage. Any error sets cancel, which also stops the rest of the batch.
+        /// bytes into a percentage. Any error sets cancel, which also stops the rest of the batch;
+        /// an error in a job's file (showPercent) that the user's cancel did not cause sets failed.
         /// </summary>
         public void DownloadFile(string ftpUri, string saveFile, bool showPercent)
         {
@@ -200,6 +202,7 @@ namespace SymeTra.Controls
             catch (Exception ex)
             {
                 SymeTra.Controls.Data.AppLogger.LogException(ex);
+                failed = showPercent && !cancel;
                 cancel = true;
             }
             finally
@@ -222,7 +225,7 @@ namespace SymeTra.Controls
         /// <summary>
         /// Overall progress combines finished files and the current one. For example, file 3 of 4
         /// at 50% gives (200 + 50) / 4 = 62. With stop set, a value below 100 shows the failure
-        /// message unless cancelled.
+        /// message unless the user cancelled.
         /// </summary>
         private void SetDownloadStatus(int value, bool stop)
         {
@@ -235,7 +238,7 @@ namespace SymeTra.Controls
 
                 if (stop)
                 {
-                    if (value < 100 && !cancel)
+                    if (value < 100 && (!cancel || failed))
                     {
                         MsgBox msg = new MsgBox();
                         msg.SetHintText((string)Application.Current.FindResource("txtDownloadFailed"), true, false);
