@@ -219,10 +219,13 @@ namespace SymeTra
                 // The flag is cleared before the prompt, so declining does not prompt again for
                 // the same edits.
                 reportsTab.report.isChanged = false;
+                // IsInnerChange stands only while the prompt is open, so no later tab change is
+                // taken for one the prompt raised.
                 IsInnerChange = true;
                 Controls.MsgBox msgCtrl = new Controls.MsgBox();
                 msgCtrl.SetHintText(Application.Current.FindResource("txtSaveReport") as string, false, false);
                 msgCtrl.ShowDialog();
+                IsInnerChange = false;
                 // isContinue is not set in this method. It is read after the modal MsgBox returns.
                 // The XML report is saved before the PDF.
                 if (isContinue)
@@ -390,9 +393,9 @@ namespace SymeTra
 
         private void TabContrl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // A save prompt shown by checkIfReportChanged sets IsInnerChange, so the next
-            // SelectionChanged returns here without pushing history, updating currentIndex or
-            // refreshing the title. The flag is consumed by that one event only.
+            // While the save prompt of checkIfReportChanged is open, IsInnerChange is set, so a
+            // SelectionChanged raised then returns here without pushing history, updating
+            // currentIndex or refreshing the title. The flag is consumed by that one event only.
             if (IsInnerChange)
             {
                 IsInnerChange = false;

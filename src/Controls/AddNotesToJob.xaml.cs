@@ -101,10 +101,11 @@ namespace SymeTra.Controls
         {            
             // FileMode.Create overwrites any existing notes file. The text is written in the
             // system ANSI code page with no byte order mark.
-            FileStream file1 = new FileStream(path, FileMode.Create);
-            byte[] bytes = Encoding.Default.GetBytes(text);
-            file1.Write(bytes, 0, bytes.Length);
-            file1.Close();
+            using (FileStream file1 = new FileStream(path, FileMode.Create))
+            {
+                byte[] bytes = Encoding.Default.GetBytes(text);
+                file1.Write(bytes, 0, bytes.Length);
+            }
         }
 
         /// <summary>

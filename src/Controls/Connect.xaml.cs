@@ -488,9 +488,11 @@ namespace SymeTra.Controls
                 {
                     setSpinningPanel(false);
                    
-                    // Deleting the failed profile makes HasProfile false on the next click, so the
-                    // connect goes through the password path again.
-                    WlanIface.DeleteProfile(connNotifyData.profileName);
+                    // Deleting the failed profile of the network chosen in the list makes HasProfile
+                    // false on the next click, so the connect goes through the password path again.
+                    // Another network's profile, such as the user's own, is kept.
+                    if (connNotifyData.profileName == wifiName)
+                        WlanIface.DeleteProfile(connNotifyData.profileName);
 
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -568,8 +570,8 @@ namespace SymeTra.Controls
         }
         /// <summary>
         /// Binary, passive FTP with no keep-alive, using the FTP helper's credentials. Errors are
-        /// swallowed. The finally block closes whatever was opened and always refreshes the
-        /// download UI, even after a failure.
+        /// logged and not passed on; a thumbnail cut off midway is removed. The finally block closes
+        /// whatever was opened and always refreshes the download UI, even after a failure.
         /// </summary>
         public void DownloadFile(object obj)
         {
@@ -613,11 +615,19 @@ namespace SymeTra.Controls
                     readCount = ftpStream.Read(buffer, 0, bufferSize);
                 }
                 outputStream.Close();
+                outputStream = null;
                 ftpStream.Close();
                 response.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AppLogger.LogException(ex);
+                // A thumbnail cut off midway is removed, so the next listing fetches it again.
+                if (outputStream != null)
+                {
+                    try { outputStream.Close(); File.Delete(up.saveFile); }
+                    catch (Exception ex6) { AppLogger.LogException(ex6); }
+                }
             }
             finally
             {
@@ -652,7 +662,9 @@ namespace SymeTra.Controls
         /// </summary>
         public List<Job> getHubList(SymeTra.Data.RootObject rb)
         {
-            _main.jobLstOnHub = new List<Job>();
+            // The list is filled before it replaces _main.jobLstOnHub, so threads that rebuild it
+            // at once never share one.
+            List<Job> jobLst = new List<Job>();
             if (rb != null)
             {
                 if (rb.JobInfo != null)
@@ -700,12 +712,13 @@ namespace SymeTra.Controls
                             int iCount = job.FilesList.Count;
                             job.IsHubFile = true;
                             if (iCount > 0)
-                                _main.jobLstOnHub.Add(job);
+                                jobLst.Add(job);
                         }
                     }
                 }
             }
-            return _main.jobLstOnHub;
+            _main.jobLstOnHub = jobLst;
+            return jobLst;
         }
         public void updateHubListToDownloadList(List<Job> rb)
         {            

@@ -82,8 +82,13 @@ namespace SymeTra.Controls
                     //폴더내에 있는 파일 및 서브폴더 검색
                     foreach (string f in Directory.GetFileSystemEntries(file))
                     {
+                        // A cancel stops the deletion before the next entry.
+                        if (bg.CancellationPending)
+                            return;
                         //temp, pdf, xml 항목은 건너뜀
-                        if (f.LastIndexOf("temp") != -1 || f.LastIndexOf("pdf") != -1 || f.LastIndexOf(".xml") != -1)
+                        // Only the entry's own name is matched: the temp folder and .pdf or .xml files.
+                        string name = Path.GetFileName(f);
+                        if (name == "temp" || Path.GetExtension(name) == ".pdf" || Path.GetExtension(name) == ".xml")
                             continue;
                         // Entries that are not files are treated as subfolders and handled by
                         // recursion.

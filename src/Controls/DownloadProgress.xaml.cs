@@ -149,8 +149,9 @@ namespace SymeTra.Controls
 
         /// <summary>
         /// Streams one FTP file to saveFile. The size is fetched by a separate request to turn
-        /// bytes into a percentage. Any error sets cancel, which also stops the rest of the batch;
-        /// an error in a job's file (showPercent) that the user's cancel did not cause sets failed.
+        /// bytes into a percentage. An error in a job's file (showPercent) sets cancel, which also
+        /// stops the rest of the batch, and failed unless the user's cancel caused it; a thumbnail
+        /// that cannot be fetched stops nothing.
         /// </summary>
         public void DownloadFile(string ftpUri, string saveFile, bool showPercent)
         {
@@ -196,6 +197,10 @@ namespace SymeTra.Controls
                             readCount = stream.Read(buffer, 0, cnt);
                         }
                     }
+                    // A transfer stopped by cancel leaves no part of the file behind, so the file
+                    // is offered for download again.
+                    if (readCount > 0)
+                        File.Delete(saveFile);
                 }
 
             }
@@ -203,7 +208,8 @@ namespace SymeTra.Controls
             {
                 SymeTra.Controls.Data.AppLogger.LogException(ex);
                 failed = showPercent && !cancel;
-                cancel = true;
+                if (showPercent)
+                    cancel = true;
             }
             finally
             {
@@ -229,12 +235,15 @@ namespace SymeTra.Controls
         /// </summary>
         private void SetDownloadStatus(int value, bool stop)
         {
+            // The file's index is taken now: the worker may move on to the next file before the
+            // queued update runs.
+            int index = fileIndex;
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 progressValue.Text = value.ToString() + "%";
                 progress.Value = value;
 
-                progressTotal.Value = ((fileIndex - 1) * 100 + value) / fileCount;
+                progressTotal.Value = ((index - 1) * 100 + value) / fileCount;
 
                 if (stop)
                 {
@@ -248,7 +257,7 @@ namespace SymeTra.Controls
                     }
                     // The first flag lets the dialog close only once, when the last file
                     // completes.
-                    if(fileIndex == fileCount && value ==100 && !first)
+                    if(index == fileCount && value ==100 && !first)
                     {
                         first = true;
                         _main.downloadTab.setButtonStatus();

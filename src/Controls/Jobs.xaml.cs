@@ -130,7 +130,8 @@ namespace SymeTra.Controls
 								{
 									jobFile.FileName = file.Name.Substring(0, len);
 								}
-								jobFile.Ext = file.Extension.Remove(0, 1);
+								// A name without an extension gets an empty Ext and is not listed.
+								jobFile.Ext = file.Extension.TrimStart('.');
 								// Extensions are compared case-sensitively, so "JPG" or "MP4"
 								// files are not listed.
 								if (jobFile.Ext == "mp4" || jobFile.Ext == "jpg")

@@ -72,9 +72,9 @@ namespace SymeTra.Controls
             {
                 mainWindow.currentIndex = new KeyValuePair<int, int>(2, newPageIndex);
             }
-            if (mainWindow.tabContrl.SelectedIndex == 4)
+            if (mainWindow.tabContrl.SelectedIndex == 5)
             {
-                mainWindow.currentIndex = new KeyValuePair<int, int>(4, newPageIndex);
+                mainWindow.currentIndex = new KeyValuePair<int, int>(5, newPageIndex);
             }
             if (mainWindow.tabContrl.SelectedIndex == 3)
             {

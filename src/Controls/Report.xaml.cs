@@ -523,7 +523,7 @@ namespace SymeTra.Controls
                 table.AddCell(logoImageCell);
                 logoImageCell = new PdfPCell();
                 logoImageCell.BorderWidth = 0;
-                logoImageCell.VerticalAlignment = Element.ALIGN_CENTER;
+                logoImageCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 var date = new Chunk((string)Application.Current.FindResource("txtDate1") + ": " + this.reportInfo.Date,
                     isEastAsia ? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
                 logoImageCell.AddElement(date);
@@ -716,6 +716,10 @@ namespace SymeTra.Controls
             catch (Exception ex)
             {
                AppLogger.LogException(ex);
+               // The user is told, so the report is not taken as saved.
+               MsgBox msgBox = new MsgBox();
+               msgBox.SetHintText((string)Application.Current.FindResource("txtSaveError"), true, false);
+               msgBox.ShowDialog();
             }
         }
 

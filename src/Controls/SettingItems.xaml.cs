@@ -97,10 +97,18 @@ namespace SymeTra.Controls {
             dlg.Filter = "Image Files(*.png, *.jpg, *.bmp, *.jpeg)|*.png; *.jpg; *.bmp; *.jpeg";
             if (dlg.ShowDialog() == true) {
                 // Only the path is stored, not the file. If the file later disappears, setLogo
-                // falls back to the built-in logo.
+                // falls back to the built-in logo. A file that does not decode as an image is
+                // not stored, and the logo stays as it was.
+                string logoPath = Properties.Settings.Default.LogoImagePath;
                 Properties.Settings.Default.LogoImagePath = dlg.FileName;
+                try {
+                    setLogo();
+                } catch (Exception err) {
+                    Data.AppLogger.LogException(err);
+                    Properties.Settings.Default.LogoImagePath = logoPath;
+                    return;
+                }
                 Properties.Settings.Default.Save();
-                setLogo();
             }
         }
 

@@ -11,6 +11,7 @@ namespace SymeTra.Controls
     public partial class VideoPlay : UserControl
     {
         DispatcherTimer timer;
+        bool isTimerTick = false;
 
         public VideoPlay()
         {
@@ -82,8 +83,10 @@ namespace SymeTra.Controls
 
         private void SliderPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // This also runs when Timer_Tick or resetTimeLime write Value, so those writes seek
-            // the media as well.
+            // This also runs when resetTimeLime writes Value, so that write seeks the media as
+            // well. Timer_Tick's writes only follow the playback and seek nothing.
+            if (isTimerTick)
+                return;
             mediaElement.Position = TimeSpan.FromSeconds(sliderPosition.Value);
         }
 
@@ -116,7 +119,9 @@ namespace SymeTra.Controls
         private void Timer_Tick(object sender, EventArgs e)
         {
             int elapsedTime = (int)mediaElement.Position.TotalSeconds;
+            isTimerTick = true;
             sliderPosition.Value = (int)elapsedTime;
+            isTimerTick = false;
 
             leftLabel.Content = changeTimeLineToStr(elapsedTime); 
 
@@ -139,7 +144,7 @@ namespace SymeTra.Controls
                 timeText = string.Format("{0:D2}", elapsedTime / 3600) + ":";
                 elapsedTime = (int)elapsedTime % 3600;
             }
-            if (elapsedTime >= 60)
+            if (elapsedTime >= 60 || !string.IsNullOrEmpty(timeText))
             {
                 timeText += string.Format("{0:D2}", elapsedTime / 60) + ":";
                 elapsedTime = (int)elapsedTime % 60;

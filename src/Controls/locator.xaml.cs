@@ -92,9 +92,29 @@ namespace SymeTra.Controls
 			}
 		}
 
+		/// <summary>
+		/// A write that failed is told as such and leaves the update offered; only a whole write
+		/// asks for the reboot.
+		/// </summary>
 		void download_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			downloadFinished();
+			if (e.Error == null)
+			{
+				downloadFinished();
+				return;
+			}
+			SymeTra.Controls.Data.AppLogger.LogException(e.Error);
+			Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+			{
+				MsgBox dlg = new MsgBox();
+				dlg.SetHintText(Application.Current.FindResource("txtDownloadFailed") as string, true, false);
+				dlg.ShowDialog();
+				this.progressbar.Value = 0;
+				Mouse.OverrideCursor = null;
+				btnUpdate.IsEnabled = true;
+				progressbar.Visibility = Visibility.Hidden;
+				this.Busy = false;
+			}));
 		}
 
 		/// <summary>
@@ -107,16 +127,14 @@ namespace SymeTra.Controls
 			if (binaryFile)
 			{
 				// FileMode.Open throws if the file does not exist.
-				BinaryReader input = new BinaryReader(new FileStream(filePath, FileMode.Open));
-				result = this.BlackfinImage.ReadBinary(input);
-				input.Close();
+				using (BinaryReader input = new BinaryReader(new FileStream(filePath, FileMode.Open)))
+					result = this.BlackfinImage.ReadBinary(input);
 			}
 			else
 			{
 				FileInfo fi = new FileInfo(filePath);
-				StreamReader reader = fi.OpenText();
-				result = this.BlackfinImage.ReadFromStream(reader);
-				reader.Close();
+				using (StreamReader reader = fi.OpenText())
+					result = this.BlackfinImage.ReadFromStream(reader);
 			}
 
 			if (result)

@@ -232,8 +232,9 @@ namespace SymeTra.Data
             long nLongTime, nEndTime;
             // A start time that fails to parse counts as 0 seconds after the 1970 base.
             Int64.TryParse(this.startTime, out nLongTime);
-            DateTime baseDate = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime new_time = baseDate.AddSeconds(nLongTime);
+            // The start instant is turned to local time with the offset in force on its own date.
+            DateTime baseDate = new DateTime(1970, 1, 1);
+            DateTime new_time = TimeZone.CurrentTimeZone.ToLocalTime(baseDate.AddSeconds(nLongTime));
 
             Int64.TryParse(this.endTime, out nEndTime);
             string sDuration = string.Empty;
@@ -256,7 +257,7 @@ namespace SymeTra.Data
                 ret += (dur / 3600).ToString("D2") + ":";
                 dur = dur % 3600;
             }
-            if (dur >= 60)
+            if (dur >= 60 || !string.IsNullOrEmpty(ret))
             {//min
                 ret += (dur / 60).ToString("D2") + ":";
                 dur = dur % 60;

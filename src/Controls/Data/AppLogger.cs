@@ -152,10 +152,10 @@ namespace SymeTra.Controls.Data
                 fileStrm = File.Open(_logPath, FileMode.Append);
                 sWriter = new StreamWriter(fileStrm);
                 sWriter.WriteLine("{0} X- {1}", DateTime.Now.ToString(DATETIME_FORMAT), ExceptionInfo.Message.ToString(culture));
-                // StackTrace is null for an exception that was never thrown. The call then stops
-                // here and the rest of the entry is dropped.
+                // StackTrace is null for an exception that was never thrown, which writes an empty
+                // line.
                 if (_logStackTrace)
-                    sWriter.WriteLine("\t\t{0}", ExceptionInfo.StackTrace.ToString(culture));
+                    sWriter.WriteLine("\t\t{0}", ExceptionInfo.StackTrace);
 
                 Exception innerEx = ExceptionInfo.InnerException;
                 String tabs = "\t\t";
@@ -169,7 +169,7 @@ namespace SymeTra.Controls.Data
                     sWriter.WriteLine("{0}--------------------------------------------------", tabs);
                     sWriter.WriteLine("{0}{1}", tabs, innerEx.Message.ToString(culture));
                     if (_logStackTrace)
-                        sWriter.WriteLine("{0}{1}", tabs, innerEx.StackTrace.ToString(culture));
+                        sWriter.WriteLine("{0}{1}", tabs, innerEx.StackTrace);
 
                     innerEx = innerEx.InnerException;
                 }
