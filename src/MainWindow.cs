@@ -10,6 +10,7 @@ using System.Net;
 using System.Xml.Serialization;
 using System.Windows.Resources;
 using System.Windows.Interop;
+using SymeTra.Classes;
 
 namespace SymeTra
 {
@@ -194,7 +195,7 @@ namespace SymeTra
         {
             // If settings is already selected, no SelectionChanged fires, so the panel reset is
             // done here as well as in the tab handler.
-            tabContrl.SelectedIndex = 5;
+            tabContrl.SelectedIndex = (int)AppTabItems.Settings;
             settingsTab.navigate.PageIndex = 0;
             settingsTab.setPanel(0);
         }
@@ -265,7 +266,7 @@ namespace SymeTra
                     jobsTab.addNotesToJob.videoPlayInAAddNotes.mediaElement.Stop();
                 }
                 //If it is the m_Report pages, the determine if m_Report whether need to update 
-                if (tabContrl.SelectedIndex == 3 && reportsTab.navigate.PageIndex == 1)
+                if (tabContrl.SelectedIndex == (int)AppTabItems.Reports && reportsTab.navigate.PageIndex == 1)
                 {
                     checkIfReportChanged();
                 }
@@ -275,7 +276,7 @@ namespace SymeTra
                 KeyValuePair<int, int> back = lstLastIndex.ElementAt(size - 1);
                 
                 //Determine whether locator is connected
-                if(back.Key == 4 && !AppManager.CallatoDeviceInstance.isDeviceAttached)
+                if(back.Key == (int)AppTabItems.Locator && !AppManager.CallatoDeviceInstance.isDeviceAttached)
                 {
                     lstLastIndex.RemoveAt(size - 1);
                     size = lstLastIndex.Count;
@@ -291,7 +292,7 @@ namespace SymeTra
                 tabContrl.SelectedIndex = back.Key;
                 //Here you don't have to go to the tab event, so develop the rules for each case
 
-                if (back.Key == 2)
+                if (back.Key == (int)AppTabItems.Jobs)
                 {
                 
                     jobsTab.navigate.PageIndex = back.Value;
@@ -305,12 +306,12 @@ namespace SymeTra
                     }
                 }
 
-                if (back.Key == 5)
+                if (back.Key == (int)AppTabItems.Settings)
                 {
                     settingsTab.setPanel(back.Value);
                 }
 
-                if(back.Key == 3)
+                if(back.Key == (int)AppTabItems.Reports)
                 {
                     reportsTab.navigate.PageIndex = back.Value;
                 }
@@ -334,13 +335,13 @@ namespace SymeTra
             int index = tabContrl.SelectedIndex;
             switch (index)
             {
-                case 0:
+                case (int)AppTabItems.Connect:
                     txtAction.Text = Application.Current.FindResource("txtConnect") as string;
                     break;
-                case 1:
+                case (int)AppTabItems.Download:
                     txtAction.Text = Application.Current.FindResource("txtDownloadJobs") as string;
                     break;
-                case 2:
+                case (int)AppTabItems.Jobs:
                     switch (jobsTab.navigate.PageIndex)
                     {
                         case 0:
@@ -357,7 +358,7 @@ namespace SymeTra
                             break;
                     }
                     break;
-                case 3:
+                case (int)AppTabItems.Reports:
                     txtAction.Text = Application.Current.FindResource("txtJobReport") as string;
                     // This is the fallback title. It stays when the reports sub-page is neither 0
                     // nor 1.
@@ -372,10 +373,10 @@ namespace SymeTra
                     }
 
                     break;
-                case 4:
+                case (int)AppTabItems.Locator:
                     txtAction.Text = Application.Current.FindResource("txtSondeLocator") as string;
                     break;
-                case 5:
+                case (int)AppTabItems.Settings:
                     txtAction.Text = Application.Current.FindResource("txtSettings") as string;
                     switch (settingsTab.navigate.PageIndex)
                     {
@@ -412,7 +413,7 @@ namespace SymeTra
                     // later pops it to return there.
                     lstLastIndex.Add((KeyValuePair<int, int>)currentIndex);
 
-                    if (((KeyValuePair<int, int>)currentIndex).Key == 3)
+                    if (((KeyValuePair<int, int>)currentIndex).Key == (int)AppTabItems.Reports)
                     {
                         if (((KeyValuePair<int, int>)currentIndex).Value == 1)
                         {
@@ -431,11 +432,11 @@ namespace SymeTra
 
             switch (selectedTabIndex)
             {
-                case 0:
-                    currentIndex = new KeyValuePair<int, int>(0, 0);
+                case (int)AppTabItems.Connect:
+                    currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Connect, 0);
                     goSecondPage = false;
                     break;
-                case 1:
+                case (int)AppTabItems.Download:
                     if (jobLstOnHub.Count > 0)
                     {
                         Controls.Data.AppLogger.LogInfo("enter download tab");
@@ -458,47 +459,47 @@ namespace SymeTra
                         }
                     }
 
-                    currentIndex = new KeyValuePair<int, int>(1, 0);
+                    currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Download, 0);
                     goSecondPage = false;
                     break;
-                case 2:
+                case (int)AppTabItems.Jobs:
                     jobsTab.loadJobFiles();
                     if (goSecondPage)
                     {
-                        currentIndex = new KeyValuePair<int, int>(2, jobsTab.navigate.PageIndex);
+                        currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Jobs, jobsTab.navigate.PageIndex);
                     }
                     else
                     {
                         jobsTab.navigate.PageIndex = 0;
-                        currentIndex = new KeyValuePair<int, int>(2, 0);
+                        currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Jobs, 0);
                     }
                     goSecondPage = false;
                     jobsTab.setPanel(jobsTab.navigate.PageIndex);
                     break;
-                case 3:
+                case (int)AppTabItems.Reports:
                     if (goSecondPage)
                     {
-                        currentIndex = new KeyValuePair<int, int>(3, reportsTab.navigate.PageIndex);
+                        currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Reports, reportsTab.navigate.PageIndex);
                     }
                     else
                     {
                         reportsTab.loadReport();
                         reportsTab.navigate.PageIndex = 0;
                         reportsTab.setJobReportIndex(0);
-                        currentIndex = new KeyValuePair<int, int>(3, 0);
+                        currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Reports, 0);
                     }
 
                     goSecondPage = false;
                     break;
-                case 4:
-                    currentIndex = new KeyValuePair<int, int>(4, 0);
+                case (int)AppTabItems.Locator:
+                    currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Locator, 0);
                     goSecondPage = false;
                     break;
-                case 5:
+                case (int)AppTabItems.Settings:
                     settingsTab.navigate.PageIndex = 0;
                     settingsTab.setPanel(0);
 
-                    currentIndex = new KeyValuePair<int, int>(5, 0);
+                    currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Settings, 0);
                     goSecondPage = false;
                     break;
             }
@@ -522,7 +523,7 @@ namespace SymeTra
                 // TabItem selects itself on mouse down, so by mouse up SelectedIndex already names
                 // the clicked tab. Re-clicking the reports header raises no SelectionChanged, so
                 // the reset back to the report list is done here.
-                if (tabContrl.SelectedIndex == 3)
+                if (tabContrl.SelectedIndex == (int)AppTabItems.Reports)
                 {
                     checkIfReportChanged();
                     reportsTab.loadReport();
@@ -530,7 +531,7 @@ namespace SymeTra
                     reportsTab.setJobReportIndex(0);
                 }
 
-                if (tabContrl.SelectedIndex == 2)
+                if (tabContrl.SelectedIndex == (int)AppTabItems.Jobs)
                 {
                     jobsTab.navigate.PageIndex = 0;
                 }
@@ -583,7 +584,7 @@ namespace SymeTra
                 Dispatcher.Invoke(() =>
                 {
                     //go to locator page when find locator
-                    tabContrl.SelectedIndex = 4; // use dispatehrt invoke else get error 
+                    tabContrl.SelectedIndex = (int)AppTabItems.Locator; // use dispatehrt invoke else get error 
                 });
                 
             }
@@ -600,11 +601,11 @@ namespace SymeTra
                     PostMessage(findPtr, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
                 }
                 //goto connect page when locator is disconnected
-                if (tabContrl.SelectedIndex == 4) tabContrl.SelectedIndex = 0;
+                if (tabContrl.SelectedIndex == (int)AppTabItems.Locator) tabContrl.SelectedIndex = (int)AppTabItems.Connect;
             }
             // The inProgress check stops repeated USB events from starting a second update while
             // one is already running.
-            if (AppManager.locatorInstance.Value != 0 && !locatorTab.ldrUpdate.inProgress)
+            if (AppManager.locatorInstance.Value != LocatorType.None && !locatorTab.ldrUpdate.inProgress)
             {
                 locatorTab.ldrUpdate.WebLdrUpdateStart();
             }

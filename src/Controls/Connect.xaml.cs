@@ -20,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
 using SymeTra.Properties;
+using SymeTra.Classes;
 
 namespace SymeTra.Controls
 {
@@ -829,7 +830,7 @@ namespace SymeTra.Controls
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    _main.tabContrl.SelectedIndex = 0;
+                    _main.tabContrl.SelectedIndex = (int)AppTabItems.Connect;
                     wifiLstbox.ItemsSource = null;
                 }));
                 hublistCopy = null;
@@ -938,7 +939,7 @@ namespace SymeTra.Controls
         /// </summary>
         private void StackPanel_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (_main.tabContrl.SelectedIndex == 0)
+            if (_main.tabContrl.SelectedIndex == (int)AppTabItems.Connect)
             {
                 DependencyObject dep = (DependencyObject)e.OriginalSource;
                 while ((dep != null) && !(dep is ListBoxItem))
@@ -1014,7 +1015,7 @@ namespace SymeTra.Controls
                 if (title == getLocalString("Jobs") && content.StartsWith(jobPrefix) && content.Length > jobPrefix.Length)
                 {
                     var jobname = content.Substring(jobPrefix.Length);
-                    _main.tabContrl.SelectedIndex = 2;
+                    _main.tabContrl.SelectedIndex = (int)AppTabItems.Jobs;
                     bool exist = false;
                     // The job page opens only for a job in _main.jobLstOnLocal. Otherwise the jobs
                     // tab falls back to its first page.
@@ -1052,7 +1053,7 @@ namespace SymeTra.Controls
                 if (title == getLocalString("Report") && content.StartsWith(reportPrefix) && content.Length > reportPrefix.Length)
                 {
                     var filename = content.Substring(reportPrefix.Length);
-                    _main.tabContrl.SelectedIndex = 3;
+                    _main.tabContrl.SelectedIndex = (int)AppTabItems.Reports;
                     var lrd = _main.reportsTab.getLocalReportData(job);
 
                     // With valid report data, the report page opens only when both the PDF and the

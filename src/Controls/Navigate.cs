@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using SymeTra.Classes;
 
 namespace SymeTra.Controls
 {
@@ -31,7 +32,7 @@ namespace SymeTra.Controls
 
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
 
-            if (mainWindow.tabContrl.SelectedIndex == 2)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Jobs)
             {
                 mainWindow.jobsTab.setPanel(newPageIndex);
 
@@ -40,11 +41,11 @@ namespace SymeTra.Controls
                     mainWindow.jobsTab.selectedJob.videoPlayInSelectedJob.btnPlay.IsChecked = false;
                 }
             }
-            if (mainWindow.tabContrl.SelectedIndex == 5)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Settings)
             {
                 mainWindow.settingsTab.setPanel(newPageIndex);
             }
-            if (mainWindow.tabContrl.SelectedIndex == 3)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Reports)
             {
                 if (newPageIndex == 1)
                 {
@@ -68,17 +69,17 @@ namespace SymeTra.Controls
             mainWindow.isBack = false;
             
             // History entries pair the tab index with the page shown on it.
-            if (mainWindow.tabContrl.SelectedIndex == 2)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Jobs)
             {
-                mainWindow.currentIndex = new KeyValuePair<int, int>(2, newPageIndex);
+                mainWindow.currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Jobs, newPageIndex);
             }
-            if (mainWindow.tabContrl.SelectedIndex == 5)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Settings)
             {
-                mainWindow.currentIndex = new KeyValuePair<int, int>(5, newPageIndex);
+                mainWindow.currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Settings, newPageIndex);
             }
-            if (mainWindow.tabContrl.SelectedIndex == 3)
+            if (mainWindow.tabContrl.SelectedIndex == (int)AppTabItems.Reports)
             {
-                mainWindow.currentIndex = new KeyValuePair<int, int>(3, newPageIndex);
+                mainWindow.currentIndex = new KeyValuePair<int, int>((int)AppTabItems.Reports, newPageIndex);
             }
         }
     }

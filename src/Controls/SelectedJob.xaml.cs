@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using SymeTra.Data;
+using SymeTra.Classes;
 
 namespace SymeTra.Controls
 {
@@ -131,7 +132,7 @@ namespace SymeTra.Controls
             report.reportJob = titleName;
             // goSecondPage keeps the tab change from sending the Reports tab back to its list.
             _main.goSecondPage = true;
-            _main.tabContrl.SelectedIndex = 3;
+            _main.tabContrl.SelectedIndex = (int)AppTabItems.Reports;
             _main.reportsTab.setJobReportIndex(1);
             _main.reportsTab.navigate.PageIndex = 1;
             report.SetJobReport();
