@@ -442,8 +442,7 @@ namespace SymeTra.Controls
             foreach (Wlan.WlanAvailableNetwork n in networks)
             {
                 string s = WlanHelper.GetStringForSSID(n.dot11Ssid);
-                var isConnected = n.flags.HasFlag(Wlan.WlanAvailableNetworkFlags.Connected);
-                if (isConnected)
+                if (n.flags.HasFlag(Wlan.WlanAvailableNetworkFlags.Connected))
                     return s;
             }
             return string.Empty;
@@ -458,8 +457,7 @@ namespace SymeTra.Controls
             var networks = WlanIface.GetAvailableNetworkList(0);
             foreach (Wlan.WlanAvailableNetwork n in networks)
             {
-                var isConnected = n.flags.HasFlag(Wlan.WlanAvailableNetworkFlags.Connected);
-                if (isConnected)
+                if (n.flags.HasFlag(Wlan.WlanAvailableNetworkFlags.Connected))
                     return n;
             }
             return null;
@@ -710,9 +708,8 @@ namespace SymeTra.Controls
                                 if (!exist)
                                     job.FilesList.Add(jf);
                             }
-                            int iCount = job.FilesList.Count;
                             job.IsHubFile = true;
-                            if (iCount > 0)
+                            if (job.FilesList.Count > 0)
                                 jobLst.Add(job);
                         }
                     }

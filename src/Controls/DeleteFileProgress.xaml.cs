@@ -123,7 +123,7 @@ namespace SymeTra.Controls
             }
             catch (System.Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
         }
 

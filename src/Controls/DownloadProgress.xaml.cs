@@ -223,7 +223,7 @@ namespace SymeTra.Controls
                     SetDownloadStatus(percentage, true);
                 // Only an exact 100 counts as finished, so a cancelled or failed transfer never
                 // triggers the UI refresh.
-                isFinished = percentage == 100 ? true : false;
+                isFinished = percentage == 100;
             }
         }
 

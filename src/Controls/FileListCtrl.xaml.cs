@@ -185,11 +185,9 @@ namespace SymeTra.Controls
                 ListBox lb = sender as ListBox;
                 if (lb != null && lb.SelectedItem != null)
                 {
-                    Type TestType = e.OriginalSource.GetType();
-
                     // A click whose original source is the ScrollViewer itself does not open the
                     // job, even though the ListBox still has a selected item.
-                    if (TestType != typeof(ScrollViewer))
+                    if (e.OriginalSource.GetType() != typeof(ScrollViewer))
                     {
                         Job TestJob = lb.SelectedItem as Job;
                         this.listIndex = lb.SelectedIndex;

@@ -142,8 +142,7 @@ namespace SymeTra.Controls
                     {
                         // The extension check is exact and case-sensitive, so "a.PDF" is ignored.
                         // "site_a.pdf" becomes "site_a".
-                        int idx = file.Name.LastIndexOf(".pdf");
-                        reportInfo.Name = file.Name.Remove(idx);
+                        reportInfo.Name = file.Name.Remove(file.Name.LastIndexOf(".pdf"));
                     }
 
                     if (file.Extension == ".xml")
@@ -174,8 +173,7 @@ namespace SymeTra.Controls
                     {
                         if (file.Extension == ".pdf")
                         {
-                            int idx = file.Name.LastIndexOf(".pdf");
-                            info.Name = file.Name.Remove(idx);
+                            info.Name = file.Name.Remove(file.Name.LastIndexOf(".pdf"));
                             info.Job = file.Directory.Name;
                             // Stored as a short date string in the current culture.
                             // DateStringComparer parses it back with the same culture.
@@ -222,8 +220,7 @@ namespace SymeTra.Controls
         {
             // SelectedIndex is -1 when nothing is selected, for example right after ItemsSource is
             // replaced.
-            int index = reportDataGrid.SelectedIndex;
-            if (index != -1)
+            if (reportDataGrid.SelectedIndex != -1)
             {
                 LocalReportInfo info = reportDataGrid.SelectedItem as LocalReportInfo;
                 report.reportName = info.Name;
@@ -247,9 +244,7 @@ namespace SymeTra.Controls
         {
             if (reportDataGrid.SelectedIndex < 0)
             {
-                MsgBox dlg = new MsgBox
-                {
-                };
+                MsgBox dlg = new MsgBox();
                 dlg.SetHintText(Application.Current.FindResource("txtExportReportFirst") as string, true, false);
                 dlg.ShowDialog();
                 return;
@@ -285,7 +280,6 @@ namespace SymeTra.Controls
             {
                 return;
             }
-            IComparer comparer = null;
             // Prevent the built-in sort from sorting. 
             e.Handled = true;
             // An unsorted or descending column becomes ascending, and an ascending one becomes
@@ -297,11 +291,10 @@ namespace SymeTra.Controls
             ListCollectionView lcv =
                 (ListCollectionView) CollectionViewSource.GetDefaultView(reportDataGrid.ItemsSource);
 
-            comparer = new DateStringComparer(direction);
             lcv.SortDescriptions.Add(new SortDescription("Date", direction));
             // Apply a sort to the ListCollectionView. 
             // This example does not use the SortDescription that is added in the previous line.
-            lcv.CustomSort = comparer;
+            lcv.CustomSort = new DateStringComparer(direction);
         }
 
         /// <summary>

@@ -145,9 +145,8 @@ namespace SymeTra.Controls
 						}
 					}
 
-					int num = job.FilesList.Count;
 					job.IsHubFile = false;
-					if (num > 0)
+					if (job.FilesList.Count > 0)
 					{
 						_main.jobLstOnLocal.Add(job);
 					}

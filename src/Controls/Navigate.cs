@@ -22,7 +22,6 @@ namespace SymeTra.Controls
         public static void PageIndexChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             int newPageIndex = (int)e.NewValue;
-            int prevPageIndex = (int)e.OldValue;
           
             // DefaultNum acts as a sentinel: it switches no panel and records no history. Because
             // the callback fires only when the value changes, setting it first lets the same page
@@ -58,12 +57,10 @@ namespace SymeTra.Controls
             // cleared after every other change, so only one change is skipped.
             if (!mainWindow.isBack)
             {
-                KeyValuePair<int, int>? tmpIndex = mainWindow.currentIndex;
-
                 // currentIndex stays null until a page is recorded, so the first change pushes
                 // nothing.
-                if (tmpIndex != null)
-                    mainWindow.lstLastIndex.Add((KeyValuePair<int, int>)tmpIndex);
+                if (mainWindow.currentIndex != null)
+                    mainWindow.lstLastIndex.Add((KeyValuePair<int, int>)mainWindow.currentIndex);
             }
 
             mainWindow.isBack = false;

@@ -583,7 +583,6 @@ namespace SymeTra.Controls
                                 AppLogger.LogException(err);
                             }
                         }
-                        var blank = new Chunk("\n\n", isEastAsia? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
                         var name = new Chunk(i.Name, isEastAsia ? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
                         logoImageCell.AddElement(name);
                         logoImageCell.BorderWidthRight = 0;

@@ -39,8 +39,7 @@ namespace SymeTra.Controls {
 
         void SettingItems_Loaded(object sender, RoutedEventArgs e) {
             var ver = Assembly.GetExecutingAssembly().GetName().Version;
-            Version v = new Version(ver.Major, ver.Minor);
-            txtappVer.Text = v.ToString();
+            txtappVer.Text = new Version(ver.Major, ver.Minor).ToString();
             languageList.ItemsSource = initLanguageList();
             // Text set in code does not follow DynamicResource changes, so this label is rebuilt
             // after a language switch.
@@ -171,8 +170,7 @@ namespace SymeTra.Controls {
             // SelectedIndex is -1 when nothing is selected.
             if (languageList.SelectedIndex < 0)
                 return;
-            KeyValuePair<string, string> item = LanguageList[languageList.SelectedIndex];
-            string selectedLanguage = item.Key;
+            string selectedLanguage = LanguageList[languageList.SelectedIndex].Key;
             Properties.Settings.Default.DisplayLanguage = selectedLanguage;
             Properties.Settings.Default.Save();
             // The label and header below are re-read after this call because code-set texts are

@@ -120,7 +120,7 @@ namespace SymeTra.Controls
         {
             int elapsedTime = (int)mediaElement.Position.TotalSeconds;
             isTimerTick = true;
-            sliderPosition.Value = (int)elapsedTime;
+            sliderPosition.Value = elapsedTime;
             isTimerTick = false;
 
             leftLabel.Content = changeTimeLineToStr(elapsedTime); 
@@ -142,12 +142,12 @@ namespace SymeTra.Controls
             if (elapsedTime >= 3600)
             {
                 timeText = string.Format("{0:D2}", elapsedTime / 3600) + ":";
-                elapsedTime = (int)elapsedTime % 3600;
+                elapsedTime = elapsedTime % 3600;
             }
             if (elapsedTime >= 60 || !string.IsNullOrEmpty(timeText))
             {
                 timeText += string.Format("{0:D2}", elapsedTime / 60) + ":";
-                elapsedTime = (int)elapsedTime % 60;
+                elapsedTime = elapsedTime % 60;
             }
             if (string.IsNullOrEmpty(timeText))
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Windows;
 
@@ -144,14 +143,13 @@ namespace SymeTra.Controls.Data
 
             FileStream fileStrm = null;
             StreamWriter sWriter = null;
-            CultureInfo culture = new CultureInfo("en-us", true);
             // A null argument fails inside the try and is only reported to Debug output.
             try
             {
                 // Open the file
                 fileStrm = File.Open(_logPath, FileMode.Append);
                 sWriter = new StreamWriter(fileStrm);
-                sWriter.WriteLine("{0} X- {1}", DateTime.Now.ToString(DATETIME_FORMAT), ExceptionInfo.Message.ToString(culture));
+                sWriter.WriteLine("{0} X- {1}", DateTime.Now.ToString(DATETIME_FORMAT), ExceptionInfo.Message);
                 // StackTrace is null for an exception that was never thrown, which writes an empty
                 // line.
                 if (_logStackTrace)
@@ -167,7 +165,7 @@ namespace SymeTra.Controls.Data
                     sWriter.WriteLine("{0}--------------------------------------------------", tabs);
                     sWriter.WriteLine("{0}\tInner exception", tabs);
                     sWriter.WriteLine("{0}--------------------------------------------------", tabs);
-                    sWriter.WriteLine("{0}{1}", tabs, innerEx.Message.ToString(culture));
+                    sWriter.WriteLine("{0}{1}", tabs, innerEx.Message);
                     if (_logStackTrace)
                         sWriter.WriteLine("{0}{1}", tabs, innerEx.StackTrace);
 
