@@ -22,7 +22,7 @@ namespace SymeTra
         #region Dll imports
 
         [System.Runtime.InteropServices.DllImport("wininet")]
-        public extern static bool InternetGetConnectedState(out int conState, int reder);
+        public extern static bool InternetGetConnectedState(out int conState, int reserved);
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern IntPtr FindWindow(string className, string windowName);
         [System.Runtime.InteropServices.DllImport("user32.dll")]  //窗口类的名称 窗口标题的名称
@@ -354,7 +354,7 @@ namespace SymeTra
                             txtAction.Text = Application.Current.FindResource("txtYoutubeUpload") as string;
                             break;
                         case 3:
-                            txtAction.Text = stringToUpper(Application.Current.FindResource("txtMemo") as string);
+                            txtAction.Text = stringToTitleCase(Application.Current.FindResource("txtMemo") as string);
                             break;
                     }
                     break;
@@ -542,10 +542,10 @@ namespace SymeTra
         }
 
 
-        public static string stringToUpper(string text)
+        public static string stringToTitleCase(string text)
         {
-            // Despite the name, this returns title case in the current culture, e.g. "job memo"
-            // gives "Job Memo". Words already in capitals stay unchanged.
+            // Title case in the current culture, e.g. "job memo" gives "Job Memo". Words already
+            // in capitals stay unchanged.
             return System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(text);
         }
 

@@ -190,13 +190,13 @@ namespace SymeTra.Controls
                 HistoryList = SymeTra.Properties.Settings.Default["HistoryList"] as List<string>;
                 // Iterating over a copy lets entries be removed from HistoryList without breaking
                 // the enumeration.
-                List<string> hlToDel = new List<string>();
+                List<string> hlCopy = new List<string>();
                 foreach (var s in HistoryList)
                 {
-                    hlToDel.Add(s);
+                    hlCopy.Add(s);
                 }
 
-                foreach (var s in hlToDel)
+                foreach (var s in hlCopy)
                 {
                     var tmpArr = s.Split(':');
                     // A job entry survives only if its folder has a "video" or "Images" subfolder
@@ -718,11 +718,11 @@ namespace SymeTra.Controls
             _main.jobLstOnHub = jobLst;
             return jobLst;
         }
-        public void updateHubListToDownloadList(List<Job> rb)
+        public void updateHubListToDownloadList(List<Job> jobLst)
         {            
-            if (rb != null)
+            if (jobLst != null)
             {
-                foreach (var jb in rb)
+                foreach (var jb in jobLst)
                 {
                     foreach (var stFile in jb.FilesList)
                     {

@@ -189,19 +189,19 @@ namespace SymeTra.Controls
                     // job, even though the ListBox still has a selected item.
                     if (e.OriginalSource.GetType() != typeof(ScrollViewer))
                     {
-                        Job TestJob = lb.SelectedItem as Job;
+                        Job job = lb.SelectedItem as Job;
                         this.listIndex = lb.SelectedIndex;
                         _main.jobsTab.navigate.PageIndex = 1;
                         _main.jobsTab.selectedJob.isVideo = false;
                         _main.jobsTab.selectedJob.itemPath = "";
                         _main.jobsTab.selectedJob.itemLinkPath = "";
-                        _main.jobsTab.selectedJob.titleName = TestJob.Name;
-                        _main.txtAction.Text = TestJob.Name;
+                        _main.jobsTab.selectedJob.titleName = job.Name;
+                        _main.txtAction.Text = job.Name;
 
                         // The files are copied into a new list, and the sort is set on that list's
-                        // default view. This leaves TestJob.FilesList in its own order.
+                        // default view. This leaves job.FilesList in its own order.
                         List<JobFile> fileList = new List<JobFile>();
-                        foreach (JobFile f in TestJob.FilesList)
+                        foreach (JobFile f in job.FilesList)
                         {
                             fileList.Add(f);
                         }
@@ -228,15 +228,15 @@ namespace SymeTra.Controls
                         // "Jobs:". A job already in the list is moved to the front. Otherwise,
                         // when the list is full, the oldest entry at index 5 is dropped before
                         // inserting.
-                        if (history.Contains("Jobs:" + TestJob.Name))
+                        if (history.Contains("Jobs:" + job.Name))
                         {
-                            history.Remove("Jobs:" + TestJob.Name);
+                            history.Remove("Jobs:" + job.Name);
                         }
                         else if (history.Count >= 6)
                         {
                             history.RemoveAt(5);
                         }
-                        history.Insert(0, "Jobs:" + TestJob.Name);
+                        history.Insert(0, "Jobs:" + job.Name);
                         Properties.Settings.Default["HistoryList"] = history;
                         Properties.Settings.Default.Save();
                     }

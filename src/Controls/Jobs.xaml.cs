@@ -80,7 +80,7 @@ namespace SymeTra.Controls
 					_main.txtAction.Text = Application.Current.FindResource("txtYoutubeUpload") as string;
 					break;
 				case 3:
-					_main.txtAction.Text = MainWindow.stringToUpper(Application.Current.FindResource("txtMemo") as string);
+					_main.txtAction.Text = MainWindow.stringToTitleCase(Application.Current.FindResource("txtMemo") as string);
 					break;
 			}
 		}

@@ -481,22 +481,22 @@ namespace SymeTra.Controls
                 // encoding, so glyphs outside the standard PDF fonts render. Every other language
                 // uses "SF Pro" from FontFactory.
                 string lan = Properties.Settings.Default.DisplayLanguage;
-                bool isEastAsia = false;
+                bool isNonLatinScript = false;
                 if (lan == "ar" || lan == "bg-bg" || lan == "el-gr" || lan == "mk-mk" || lan == "ru-ru" || lan == "uk-ua")
                 {
-                    isEastAsia = true;
+                    isNonLatinScript = true;
                 }
-                BaseFont bfChinese = BaseFont.CreateFont(@"c:\windows\fonts\arial.ttf", BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
-                var address = new Chunk(this.reportInfo.Address, isEastAsia? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
+                BaseFont bfArial = BaseFont.CreateFont(@"c:\windows\fonts\arial.ttf", BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
+                var address = new Chunk(this.reportInfo.Address, isNonLatinScript? new iTextSharp.text.Font(bfArial, 12) : FontFactory.GetFont("SF Pro", 12));
 
-                PdfPCell logoImageCell = new PdfPCell();
-                logoImageCell.BorderWidth = 0;
-                logoImageCell.AddElement(address);
-                table.AddCell(logoImageCell);
+                PdfPCell cell = new PdfPCell();
+                cell.BorderWidth = 0;
+                cell.AddElement(address);
+                table.AddCell(cell);
 
                 iTextSharp.text.Paragraph paragraph = new iTextSharp.text.Paragraph();
-                logoImageCell = new PdfPCell();
-                logoImageCell.BorderWidth = 0;
+                cell = new PdfPCell();
+                cell.BorderWidth = 0;
 
                 try
                 {
@@ -513,25 +513,25 @@ namespace SymeTra.Controls
                         // 20 percent of native size, so a 500 px wide logo becomes 100 pt.
                         logoimg.ScalePercent(20);
                         logoimg.Alignment = Element.ALIGN_MIDDLE;
-                        logoImageCell.AddElement(logoimg);
+                        cell.AddElement(logoimg);
                     }
                 }
                 catch (Exception err)
                 {
                     AppLogger.LogException(err);
                 }
-                table.AddCell(logoImageCell);
-                logoImageCell = new PdfPCell();
-                logoImageCell.BorderWidth = 0;
-                logoImageCell.VerticalAlignment = Element.ALIGN_MIDDLE;
+                table.AddCell(cell);
+                cell = new PdfPCell();
+                cell.BorderWidth = 0;
+                cell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 var date = new Chunk((string)Application.Current.FindResource("txtDate1") + ": " + this.reportInfo.Date,
-                    isEastAsia ? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
-                logoImageCell.AddElement(date);
-                table.AddCell(logoImageCell);
+                    isNonLatinScript ? new iTextSharp.text.Font(bfArial, 12) : FontFactory.GetFont("SF Pro", 12));
+                cell.AddElement(date);
+                table.AddCell(cell);
                 doc.Add(table);
                 AddEmptyRow(doc, 4);
                 paragraph = new iTextSharp.text.Paragraph();
-                var summary = new Chunk(this.reportInfo.Summary, isEastAsia? new iTextSharp.text.Font(bfChinese, 16) : FontFactory.GetFont("SF Pro", 16));
+                var summary = new Chunk(this.reportInfo.Summary, isNonLatinScript? new iTextSharp.text.Font(bfArial, 16) : FontFactory.GetFont("SF Pro", 16));
                 paragraph.Add(summary);
                 doc.Add(paragraph);
                 AddEmptyRow(doc, 4);
@@ -547,8 +547,8 @@ namespace SymeTra.Controls
 
                 foreach (FilesInfo i in reportInfo.FileLst)
                 {
-                    logoImageCell = new PdfPCell();
-                    logoImageCell.Padding = 10;
+                    cell = new PdfPCell();
+                    cell.Padding = 10;
                     using (var stream = new MemoryStream())
                     {
                         var encoder = new BmpBitmapEncoder();
@@ -576,29 +576,29 @@ namespace SymeTra.Controls
                                 stream.Flush();
                                 var img = iTextSharp.text.Image.GetInstance(SkiaSharp.SKBitmap.Decode(stream.ToArray()), iTextSharp.text.BaseColor.White);
                                 img.SetAbsolutePosition(100, 600);
-                                logoImageCell.AddElement(img);
+                                cell.AddElement(img);
                             }
                             catch (Exception err)
                             {
                                 AppLogger.LogException(err);
                             }
                         }
-                        var name = new Chunk(i.Name, isEastAsia ? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
-                        logoImageCell.AddElement(name);
-                        logoImageCell.BorderWidthRight = 0;
+                        var name = new Chunk(i.Name, isNonLatinScript ? new iTextSharp.text.Font(bfArial, 12) : FontFactory.GetFont("SF Pro", 12));
+                        cell.AddElement(name);
+                        cell.BorderWidthRight = 0;
                     }
-                    table2.AddCell(logoImageCell);
-                    logoImageCell = new PdfPCell();
-                    logoImageCell.Padding = 10;
-                    logoImageCell.BorderWidthLeft = 0;
+                    table2.AddCell(cell);
+                    cell = new PdfPCell();
+                    cell.Padding = 10;
+                    cell.BorderWidthLeft = 0;
                     // Duration and link appear only for videos. Images show size and comments.
                     var duration = new Chunk((i.IsVedio ? ((string)Application.Current.FindResource("txtDuration")+ i.Duration +"      ") : "")
                         + ((string)Application.Current.FindResource("txtSize"))+ i.Size +"      "
                         + (i.IsVedio ? ((string)Application.Current.FindResource("txtLink")+ i.LinkPath) : "")
                         +"\n\n"
-                        +i.Comments, isEastAsia ? new iTextSharp.text.Font(bfChinese, 12) : FontFactory.GetFont("SF Pro", 12));
-                    logoImageCell.AddElement(duration);
-                    table2.AddCell(logoImageCell);
+                        +i.Comments, isNonLatinScript ? new iTextSharp.text.Font(bfArial, 12) : FontFactory.GetFont("SF Pro", 12));
+                    cell.AddElement(duration);
+                    table2.AddCell(cell);
                 }
                 doc.Add(table2);
             }

@@ -180,10 +180,10 @@ namespace SymeTra.Data
             if (isVideo())
             {
                 try {
-                    string didepath = (System.Windows.Application.Current.MainWindow as MainWindow).defaultPath + DiscName + "/" + "video" + "/";
+                    string videoDir = (System.Windows.Application.Current.MainWindow as MainWindow).defaultPath + DiscName + "/" + "video" + "/";
                     // Slashes become backslashes because the folder and the item name are split at
                     // the last backslash.
-                    string file = (didepath + getFullName()).Replace("/", @"\");
+                    string file = (videoDir + getFullName()).Replace("/", @"\");
 
                     Shell32.Shell shell = (Shell32.Shell)Activator.CreateInstance(
                         System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000")));
